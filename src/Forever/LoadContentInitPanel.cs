@@ -12,6 +12,7 @@ namespace Forever
         private byte[] modelBy;
         public string nameS = "cube";
         public string nameL = "cube";
+        public string url = "https://downloads.example/TestY/test/";
         
         private void Start()
         {
@@ -22,7 +23,7 @@ namespace Forever
             if (file.Exists)
                 StartCoroutine(LocalLoadAssetBundle("Cube", Application.streamingAssetsPath + "/Test/" + nameS + ".ab"));
             else
-                StartCoroutine(ServerLoadAssetBundle(nameS, "https://downloads.example/TestY/test/" + nameS + ".ab"));
+                StartCoroutine(ServerLoadAssetBundle(nameS, url + nameS + ".ab"));
         }
 
         IEnumerator LocalLoadAssetBundle(string name, string path)

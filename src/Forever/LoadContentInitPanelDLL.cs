@@ -12,6 +12,7 @@ namespace Forever
     {
 
         public Text text;
+        public string url = "https://downloads.example/TestY/test/";
         private byte[] modelBy;
 
         private void Start()
@@ -22,7 +23,7 @@ namespace Forever
             if (x)
             {
                 text.text = Application.dataPath;
-                StartCoroutine(ServerLoadAssetBundle("https://downloads.example/TestY/test/Assembly-CSharp.dll"));
+                StartCoroutine(ServerLoadAssetBundle(url + "Assembly-CSharp.dll"));
             }
         }
 
