@@ -116,7 +116,8 @@ namespace UnityEngine
     public class AssetBundle
     {
         internal List<string> assets;
-        public T LoadAsset<T>(string name) where T : Object => assets.Contains(name) ? new GameObject(name, false) as T : null;
+        // Asset names match whatever their case, so "cube" finds the asset Cube.
+        public T LoadAsset<T>(string name) where T : Object => assets.Where(a => string.Equals(a, name, StringComparison.OrdinalIgnoreCase)).Select(a => new GameObject(a, false) as T).FirstOrDefault();
         public void Unload(bool unloadAllLoadedObjects) => assets.Clear();
     }
 }

@@ -21,7 +21,7 @@ namespace Forever
         {
             FileInfo file = new FileInfo(Application.streamingAssetsPath + "/Test/" + nameS + ".ab");
             if (file.Exists)
-                StartCoroutine(LocalLoadAssetBundle("Cube", Application.streamingAssetsPath + "/Test/" + nameS + ".ab"));
+                StartCoroutine(LocalLoadAssetBundle(nameL, Application.streamingAssetsPath + "/Test/" + nameS + ".ab"));
             else
                 StartCoroutine(ServerLoadAssetBundle(nameS, url + nameS + ".ab"));
         }
