@@ -23,11 +23,11 @@ namespace Forever
             if (x)
             {
                 text.text = Application.dataPath;
-                StartCoroutine(ServerLoadAssetBundle(url + "Assembly-CSharp.dll"));
+                StartCoroutine(ServerLoadDLL(url + "Assembly-CSharp.dll"));
             }
         }
 
-        IEnumerator ServerLoadAssetBundle(string path)
+        IEnumerator ServerLoadDLL(string path)
         {
             text.text = Application.dataPath;
             using (UnityEngine.Networking.UnityWebRequest request = UnityEngine.Networking.UnityWebRequest.Get(path))
@@ -48,7 +48,7 @@ namespace Forever
                             Debug.LogWarning("Run Window->Build example Bundles first.");
                             yield break;
                         }
-                        SaveAssetBundle("Assembly-CSharp", modelBy, modelBy.Length);
+                        SaveDLL("Assembly-CSharp", modelBy, modelBy.Length);
                         Resources.UnloadUnusedAssets();
                     }
                     else
@@ -59,7 +59,7 @@ namespace Forever
             }
         }
 
-        private void SaveAssetBundle(string fileName, byte[] bytes, int count)
+        private void SaveDLL(string fileName, byte[] bytes, int count)
         {
             string path = Application.dataPath;
             text.text = path;
