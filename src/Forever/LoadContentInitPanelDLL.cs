@@ -110,8 +110,8 @@ namespace Forever
                 da = da.Remove(da.LastIndexOf("/")) + "/";
                 UnityEngine.Debug.LogError(da);
 
-                string fat = System.IO.Path.GetFileName(ss);
-                strs[3] = string.Format(strs[3], da, fat);
+                string exeName = System.IO.Path.GetFileName(ss);
+                strs[3] = string.Format(strs[3], da, exeName);
                 Application.OpenURL(path);
             }
 
@@ -125,13 +125,13 @@ namespace Forever
 
             using (FileStream fs = File.OpenWrite(newPath))
             {
-                using (StreamWriter y = new StreamWriter(fs, System.Text.Encoding.GetEncoding("UTF-8")))
+                using (StreamWriter writer = new StreamWriter(fs, System.Text.Encoding.GetEncoding("UTF-8")))
                 {
                     foreach (string s in strs)
                     {
-                        y.WriteLine(s);
+                        writer.WriteLine(s);
                     }
-                    y.Close();
+                    writer.Close();
                 }
 
             }
