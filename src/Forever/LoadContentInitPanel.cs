@@ -46,7 +46,7 @@ namespace Forever
                             Debug.LogWarning("Run Window->Build example Bundles first.");
                             yield break;
                         }
-                        var go = Instantiate(BundleModel.LoadAsset<GameObject>(name));
+                        Instantiate(BundleModel.LoadAsset<GameObject>(name));
                         BundleModel.Unload(false);
                         Resources.UnloadUnusedAssets();
                     }
